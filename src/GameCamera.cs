@@ -49,7 +49,7 @@ public class GameCamera : MonoBehaviour
 
         routine = StartCoroutine(CoroutineUtility.CurveRoutine(duration,
                                                                setPosition,
-                                                               () => { routine = null; }));
+                                                               () => { routine = null; shakeOffset = Vector3.zero; }));
     }
 
     public void AddCameraMovement(Vector3 direction, float amount)

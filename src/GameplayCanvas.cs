@@ -13,7 +13,7 @@ public class GameplayCanvas : MonoBehaviour
     private RepairArea[] areas;
 
     /// <summary>
-    /// False from pre-reset until late reset, so Update does not overwrite the "5/5" written during
+    /// False from reset until late reset, so Update does not overwrite the "5/5" written during
     /// reset.
     /// </summary>
     private bool active;
@@ -37,7 +37,7 @@ public class GameplayCanvas : MonoBehaviour
         {
             oxygenBar.fillAmount = value;
         };
-        GameplayEvents.Instance.OnGamePreReset += () =>
+        GameplayEvents.Instance.OnGameReset += () =>
         {
             active = false;
         };

@@ -18,7 +18,7 @@ public class RepairRoom : MonoBehaviour
 
     public int Id => id;
 
-    public bool IsBusy => repairAreas.FirstOrDefault(t => t.IsBusy) != null || repairAreas.Where(t => !t.IsBusy && !t.IsBroken).Count() == 0;
+    public bool IsBusy => repairAreas.FirstOrDefault(t => t.IsBusy) != null || repairAreas.Where(t => !t.IsBusy && !t.IsBroken && t != currentArea).Count() == 0;
     public float Duration => repairDuration;
 
     private void Start()

@@ -1,0 +1,7 @@
+public enum LevelManagerState
+{
+    Running,
+    SucessPause,
+    Waiting,
+    Respawning
+}
