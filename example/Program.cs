@@ -75,7 +75,8 @@ public static class Program
                 Console.WriteLine($"no '{words[0]}' here; try start, mute, quit, scene NAME, 1, 2, 3, tab, esc, menu, left/right/up/down [SECONDS], wait SECONDS");
                 return;
         }
-        Run(0.02f);
+        // Two frames, so that a scene loaded at the end of the first has started before the next command.
+        Run(0.04f);
     }
 
     /// <summary>
