@@ -11,6 +11,14 @@ using UnityEngine.UI;
 /// </summary>
 public static class Program
 {
+    private static readonly Dictionary<string, KeyCode> keys = new Dictionary<string, KeyCode>
+    {
+        ["1"] = KeyCode.Alpha1, ["2"] = KeyCode.Alpha2, ["3"] = KeyCode.Alpha3, ["tab"] = KeyCode.Tab, ["esc"] = KeyCode.Escape
+    };
+    private static readonly Dictionary<string, (string, float)> axes = new Dictionary<string, (string, float)>
+    {
+        ["left"] = ("Horizontal", -1), ["right"] = ("Horizontal", 1), ["down"] = ("Vertical", -1), ["up"] = ("Vertical", 1)
+    };
     private static int frames;
 
     public static void Main(string[] args)
@@ -38,8 +46,6 @@ public static class Program
         var menu = Host.Scene == "Menu";
         var paused = !menu && Scenes.Pause.activeSelf;
         var seconds = float.TryParse(words[1], out var s) ? s : 0.5f;
-        var keys = new Dictionary<string, KeyCode> { ["1"] = KeyCode.Alpha1, ["2"] = KeyCode.Alpha2, ["3"] = KeyCode.Alpha3, ["tab"] = KeyCode.Tab, ["esc"] = KeyCode.Escape };
-        var axes = new Dictionary<string, (string, float)> { ["left"] = ("Horizontal", -1), ["right"] = ("Horizontal", 1), ["down"] = ("Vertical", -1), ["up"] = ("Vertical", 1) };
         switch (words[0])
         {
             case "start" when menu:

@@ -82,12 +82,12 @@ namespace UnityEngine
             frameCount++;
             time += Time.deltaTime;
             realtime += Time.fixedUnscaledDeltaTime;
-            foreach (var c in Live().Where(c => !c.started))
+            var live = Live();
+            foreach (var c in live.Where(c => !c.started))
             {
                 c.started = true;
                 Call(c, "Start");
             }
-            var live = Live();
             if (Time.timeScale > 0)
             {
                 Run(live, "FixedUpdate");

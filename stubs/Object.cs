@@ -16,7 +16,10 @@ namespace UnityEngine
         public static bool operator ==(Object a, Object b) => ReferenceEquals(a, b) || (!a && !b);
         public static bool operator !=(Object a, Object b) => !(a == b);
 
-        public static void Destroy(Object o) => Host.destroyQueue.Add(o as GameObject ?? ((Component)o).gameObject);
+        /// <summary>
+        /// The game destroys whole objects only, so only a GameObject is taken.
+        /// </summary>
+        public static void Destroy(Object o) => Host.destroyQueue.Add((GameObject)o);
         public static void DontDestroyOnLoad(Object o) => (o as GameObject ?? ((Component)o).gameObject).kept = true;
         public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
         public static T[] FindObjectsOfType<T>() where T : Object =>
