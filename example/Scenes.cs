@@ -59,11 +59,11 @@ public static class Scenes
 
         Pause = Obj("Pause menu");
         Pause.SetActive(false);
+        Add<PauseMenu>(Pause, "muteButton", Obj("Mute", Pause).AddComponent<Image>(), "muteSprites", Sprites(), "openSfx", Clip("pause open"), "closeSfx", Clip("pause close"));
         var player = Obj("Player");
         Player = Add<PlayerCharacter>(player, "rb", player.AddComponent<Rigidbody>(), "movementSpeed", 4f, "anim", player.AddComponent<Animator>(),
             "interactionTag", "RepairSpot", "interactionRadius", 3f, "interactionPivot", Vector3.up, "repairDuration", 1f, "repairDelay", 0.3f,
             "walkClip", Clips("step 1", "step 2"), "repairClips", new[] { Clips("welder"), Clips("wrench"), Clips() }, "pauseMenu", Pause);
-        Add<PauseMenu>(Pause, "muteButton", Obj("Mute", Pause).AddComponent<Image>(), "muteSprites", Sprites(), "openSfx", Clip("pause open"), "closeSfx", Clip("pause close"));
 
         Add<GameCamera>(Obj("Camera", null, 0, -8), "player", player.transform, "intensity", 0.3f, "duration", 0.5f, "steeringDuration", 1f,
             "steeringCurve", new AnimationCurve(new Keyframe(0, 0), new Keyframe(0.5f, 1), new Keyframe(1, 0)));

@@ -96,7 +96,7 @@ public class LevelManager : MonoBehaviour
 
         maxActiveAreas = 2;
 
-        GameplayEvents.Instance.OnHealthChange?.Invoke(3);
+        GameplayEvents.Instance.OnHealthChange?.Invoke(2);
         currentLives = 2;
     }
 

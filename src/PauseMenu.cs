@@ -2,6 +2,8 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 
+// Updates after the player, whose Escape would otherwise reopen the menu in the frame it closes.
+[DefaultExecutionOrder(1)]
 public class PauseMenu : MonoBehaviour
 {
     [SerializeField] private Image muteButton;

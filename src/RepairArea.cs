@@ -30,7 +30,7 @@ public class RepairArea : MonoBehaviour
 
     private void Start()
     {
-        GameplayEvents.Instance.OnGameReset += () => { ToggleBrokenObjs(false); for (int i = 0; i < breakingObjects.Length; i++) breakingObjects[i].gameObject.SetActive(false); };
+        GameplayEvents.Instance.OnGameReset += () => { broken = false; ToggleBrokenObjs(false); for (int i = 0; i < breakingObjects.Length; i++) breakingObjects[i].gameObject.SetActive(false); };
     }
 
     public void SetRoom(RepairRoom room) => this.room = room;

@@ -42,7 +42,7 @@ public class RepairSpot : MonoBehaviour
         fillImage.fillAmount = currentDuration / currentMaxDuration;
         outline.fillAmount = fillImage.fillAmount;
 
-        if(currentDuration < 0)
+        if(currentDuration < 0 && !isDisabled)
         {
             isDisabled = true;
             Invoke("SetRepaired", 0.7f);

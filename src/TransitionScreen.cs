@@ -24,7 +24,7 @@ public class TransitionScreen : MonoBehaviour
         {
             // A duration of zero gives an infinite step, which Clamp01 turns into a one-frame
             // fade.
-            t += Time.fixedUnscaledDeltaTime / (duration / 2);
+            t += Time.unscaledDeltaTime / (duration / 2);
             t = Mathf.Clamp01(t);
             group.alpha = t;
             yield return new WaitForEndOfFrame();
@@ -40,7 +40,7 @@ public class TransitionScreen : MonoBehaviour
 
         while (t < 1f)
         {
-            t += Time.fixedUnscaledDeltaTime / (duration / 2);
+            t += Time.unscaledDeltaTime / (duration / 2);
             t = Mathf.Clamp01(t);
             group.alpha = 1 - t;
             yield return new WaitForEndOfFrame();

@@ -81,7 +81,7 @@ namespace UnityEngine
         {
             frameCount++;
             time += Time.deltaTime;
-            realtime += Time.fixedUnscaledDeltaTime;
+            realtime += Time.unscaledDeltaTime;
             var live = Live();
             foreach (var c in live.Where(c => !c.started))
             {
@@ -130,7 +130,8 @@ namespace UnityEngine
         private static GameObject Root(GameObject go) => go.transform.parent ? Root(go.transform.parent.gameObject) : go;
 
         private static List<Component> Live() =>
-            components.Where(c => c.gameObject.activeInHierarchy && (c as Behaviour)?.enabled != false).ToList();
+            components.Where(c => c.gameObject.activeInHierarchy && (c as Behaviour)?.enabled != false)
+                .OrderBy(c => c.GetType().GetCustomAttribute<DefaultExecutionOrder>()?.order ?? 0).ToList();
 
         private static void Run(List<Component> live, string method)
         {

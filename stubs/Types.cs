@@ -135,6 +135,7 @@ namespace UnityEngine
         public static float timeScale = 1;
         public static float fixedDeltaTime => 0.02f;
         public static float fixedUnscaledDeltaTime => 0.02f;
+        public static float unscaledDeltaTime => 0.02f;
         public static float deltaTime => 0.02f * timeScale;
     }
 
@@ -202,6 +203,16 @@ namespace UnityEngine
         public ContextMenu(string itemName)
         {
         }
+    }
+
+    public class DefaultExecutionOrder : Attribute
+    {
+        public DefaultExecutionOrder(int order)
+        {
+            this.order = order;
+        }
+
+        public int order { get; }
     }
 
     public class CreateAssetMenuAttribute : Attribute
