@@ -134,9 +134,9 @@ namespace UnityEngine
     {
         public static float timeScale = 1;
         public static float fixedDeltaTime => 0.02f;
-        public static float fixedUnscaledDeltaTime => 0.02f;
-        public static float unscaledDeltaTime => 0.02f;
-        public static float deltaTime => 0.02f * timeScale;
+        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
+        public static float unscaledDeltaTime => fixedDeltaTime;
+        public static float deltaTime => unscaledDeltaTime * timeScale;
     }
 
     public enum KeyCode
