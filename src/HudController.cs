@@ -10,7 +10,7 @@ public class HudController : MonoBehaviour
     public void setState(float x)
     {
         // One bar per 10 units, truncated, e.g. x = 47 lights 4 bars.
-        int nBars = (int)x / (int)10;
+        int nBars = (int)x / 10;
         for (int i = 0; i < Bars.Length; i++)
         {
             if (i <= nBars -1)
