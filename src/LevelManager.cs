@@ -118,13 +118,13 @@ public class LevelManager : MonoBehaviour
 
             if (currentInterval < 0)
             {
-                var unusedAreas = repairRooms.Where(a => !a.IsBusy).ToArray();
+                var unusedRooms = repairRooms.Where(a => !a.IsBusy).ToArray();
 
-                if (repairRooms.Length - unusedAreas.Length < maxActiveAreas)
+                if (repairRooms.Length - unusedRooms.Length < maxActiveAreas)
                 {
-                    if (unusedAreas.Length > 0)
+                    if (unusedRooms.Length > 0)
                     {
-                        unusedAreas[UnityEngine.Random.Range(0, unusedAreas.Length)].SpawnRepairPoint();
+                        unusedRooms[UnityEngine.Random.Range(0, unusedRooms.Length)].SpawnRepairPoint();
                         SoundManager.Instance.PlaySingle(impactSfx);
                     }
                     else Debug.Log("Found no area");

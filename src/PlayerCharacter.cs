@@ -112,12 +112,12 @@ public class PlayerCharacter : MonoBehaviour
         var newTransforms = nearbyTransforms.Where(t => !currentNearbyTransforms.Contains(t)).ToArray();
         // Only changes are acted on: spots that left range lose their outline and spots that
         // entered gain it, once each.
-        var deprecatedTransforms = currentNearbySpots.Where(t => !nearbyTransforms.Contains(t.transform)).ToArray();
+        var deprecatedSpots = currentNearbySpots.Where(t => !nearbyTransforms.Contains(t.transform)).ToArray();
 
-        for (var i = 0; i < deprecatedTransforms.Length; i++)
+        for (var i = 0; i < deprecatedSpots.Length; i++)
         {
-            deprecatedTransforms[i].SetOutlineActive(false);
-            currentNearbySpots.Remove(deprecatedTransforms[i]);
+            deprecatedSpots[i].SetOutlineActive(false);
+            currentNearbySpots.Remove(deprecatedSpots[i]);
         }
 
         for (var i = 0; i < newTransforms.Length; i++)
