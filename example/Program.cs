@@ -82,7 +82,7 @@ public static class Program
                 return;
         }
         // Two frames, so that a scene loaded at the end of the first has started before the next command.
-        Run(0.04f);
+        Run(2 * Time.fixedDeltaTime);
     }
 
     /// <summary>
@@ -91,7 +91,7 @@ public static class Program
     /// </summary>
     public static void Run(float seconds)
     {
-        for (var i = 0; i < Math.Round(seconds * 50) && !Host.QuitRequested; i++)
+        for (var i = 0; i < Math.Round(seconds / Time.fixedDeltaTime) && !Host.QuitRequested; i++)
         {
             Host.Frame();
             var values = Host.Scene == "Level" && Time.timeScale > 0 && ++frames % 20 == 0 ? Scenes.Player.GetComponent<Animator>().values : null;

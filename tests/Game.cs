@@ -19,7 +19,7 @@ public static class Game
         Heard.Clear();
         Host.Output = Heard.Add;
         Host.Start(Scenes.BuildList);
-        Program.Run(0.02f);
+        Program.Run(Time.fixedDeltaTime);
     }
 
     public static void Level()

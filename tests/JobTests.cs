@@ -264,7 +264,7 @@ public class JobTests
         Assert.True(Ambience.mute);
         Assert.Equal("sound off", Get<Image>(Scenes.Pause.GetComponent<PauseMenu>(), "muteButton").sprite.name);
         Program.Play("menu");
-        Program.Run(0.02f);
+        Program.Run(Time.fixedDeltaTime);
         Assert.Equal("Menu", Host.Scene);
         Assert.Equal(1, Time.timeScale);
         Assert.Single(Object.FindObjectsOfType<SoundManager>());
