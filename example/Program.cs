@@ -28,6 +28,7 @@ public static class Program
             UnityEngine.Random.InitState(int.Parse(args[0]));
         }
         Host.Start(Scenes.BuildList);
+        Run(Time.fixedDeltaTime);
         Console.WriteLine(Status());
         string line;
         while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
