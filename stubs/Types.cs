@@ -134,7 +134,6 @@ namespace UnityEngine
     {
         public static float timeScale = 1;
         public static float fixedDeltaTime => 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
         public static float unscaledDeltaTime => fixedDeltaTime;
         public static float deltaTime => unscaledDeltaTime * timeScale;
     }
