@@ -37,7 +37,5 @@ public static class Game
 
     public static void Reach(RepairSpot spot) => Scenes.Player.transform.position = spot.transform.position + new Vector3(1, 0, 0);
 
-    public static T Get<T>(object o, string field) => Scenes.Get<T>(o, field);
-
-    public static Image[] Bars(string hud) => Get<Image[]>(Get<HudController>(Scenes.Hud, hud), "Bars");
+    public static Image[] Bars(string hud) => Scenes.Get<Image[]>(Scenes.Get<HudController>(Scenes.Hud, hud), "Bars");
 }

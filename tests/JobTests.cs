@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 using static Game;
+using static Scenes;
 
 public class JobTests
 {

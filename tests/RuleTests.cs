@@ -2,6 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 using static Game;
+using static Scenes;
 
 public class RuleTests
 {
